@@ -77,11 +77,12 @@ namespace TalbeNex.UI
         /// </summary>
         public static void HideAll()
         {
-            // Each call goes through Hide, so the shared per-frame check applies to every menu in
-            // turn.
-            for (int i = 0; i < OpenedMenus.Count; i++)
+            // Each menu closes through Hide. The shared per-frame check is cleared before each
+            // one so every menu is accepted, and a copy is walked since hiding leaves the list.
+            foreach (var menu in OpenedMenus.ToArray())
             {
-                OpenedMenus[i].Hide();
+                LastFrameCommandAccepted = -1;
+                menu.Hide();
             }
         }
         /// <summary>
@@ -144,6 +145,7 @@ namespace TalbeNex.UI
             gameObject.SetActive(true);
             StopAllCoroutines();
             StartCoroutine(InnerShow(animate, StartOpenDelay));
+            OnShowStarted.Invoke();
             // Returns true only when StartOpenDelay is 0 or less. With a positive delay it returns
             // false even though the coroutine has started.
             return !(StartOpenDelay > 0);

@@ -13,7 +13,7 @@ namespace TalbeNex.UI
         private Image _image;
         /// <summary>
         /// Set Image color. The string is parsing via Html notation.
-        /// <para>Example of Html notation "13ABD9".</para>
+        /// <para>Example of Html notation "#13ABD9".</para>
         /// </summary>
         public void SetColor(string color)
         {

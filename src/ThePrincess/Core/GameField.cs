@@ -482,7 +482,7 @@ namespace ThePrincess.Core
                         GoogleAnalyticsV3.instance.LogEvent("Workflow", "Defeat:" + currentLevel.LevelName, "IsDied", 1);
                     }
 
-                    if (Level.CurrentLevel.MaxMove - MoveCount <= 0)
+                    if (Level.CurrentLevel.MaxMove > 0 && Level.CurrentLevel.MaxMove - MoveCount <= 0)
                     {
                         GoogleAnalyticsV3.instance.LogEvent("Workflow", "Defeat:" + currentLevel.LevelName, "MovesEnd", 1);
                     }
@@ -542,6 +542,13 @@ namespace ThePrincess.Core
         {
             // The copy takes the interactions and position changes, so the real hero keeps its
             // state until it follows the recorded path.
+            // A player path starts on the next frame, so StartCoroutine has handed back
+            // PathCalculationRoutine before the routine clears it at its end.
+            if (!isEnemy)
+            {
+                yield return null;
+            }
+
             GameObject copyGO = Instantiate(hero.gameObject, null, true);
             copyGO.SetActive(false);
 
@@ -940,7 +947,7 @@ namespace ThePrincess.Core
 
                 // Defeat on moves or time waits until no path is being worked out and the hero is
                 // idle, so a move in progress can still finish or win.
-                if (movesLeft <= 0 && PathCalculationRoutine == null && Princess.IsReady && !IsPaused)
+                if (movesLeft <= 0 && PathCalculationRoutine == null && Princess.IsReady && !Princess.IsWin && !IsPaused)
                 {
                     EndLevel(false);
                 }
@@ -955,7 +962,7 @@ namespace ThePrincess.Core
                     _timeLeftText.text = timeLeft.ToString();
                 }
 
-                if (timeLeft <= 0 && PathCalculationRoutine == null && Princess.IsReady && !IsPaused)
+                if (timeLeft <= 0 && PathCalculationRoutine == null && Princess.IsReady && !Princess.IsWin && !IsPaused)
                 {
                     EndLevel(false);
                 }
@@ -970,6 +977,18 @@ namespace ThePrincess.Core
                         EndLevel();
                     }
                 }
+            }
+
+            // A move starts only on a ready board with an idle princess. She is saved for undo and
+            // the move is counted before the path is worked out.
+            var action = IsReady && Princess.IsReady && PathCalculationRoutine == null ? ReadInput() : Hero.ActionType.None;
+
+            if (action != Hero.ActionType.None && action != Hero.ActionType.ResetStatuses)
+            {
+                MoveCount++;
+                UndoCounter = Mathf.Min(UndoCounter + 1, MaxUndoCount);
+                Undo.Add(Princess, MoveCount);
+                PathCalculationRoutine = StartCoroutine(CalculatePath(Princess, action));
             }
         }
 
@@ -1380,8 +1399,9 @@ namespace ThePrincess.Core
             }
 
             cell.SetupRendererSorting(y);
-            // Floor cells are always active. Each wall slot is shown with a chance of one half.
-            cell.gameObject.SetActive(!wall || Random.value < .5f);
+            // Floor cells and the outer border are always active. Each inner wall slot is shown
+            // with a chance of one half.
+            cell.gameObject.SetActive(!wall || x == 0 || y == 0 || x == ArraySizeX - 1 || y == ArraySizeY - 1 || Random.value < .5f);
             cell.transform.localPosition = new Vector3(cell.transform.localPosition.x + x/2f,
                 cell.transform.localPosition.y + y/2f, 0);
 

@@ -81,6 +81,8 @@ namespace ThePrincess.UI
             }
             else
             {
+                // The default board has no level data of its own, so the level is made current here.
+                Level.CurrentLevel = LevelToLoad;
                 if (async)
                     gameField.BuildDefaultAsync(LevelToLoad.Content, 9, 8);
                 else

@@ -13,7 +13,7 @@ namespace ThePrincess.UI
 
         public string Key;
 
-        private Localization.Languages? _currentLanguage = null;
+        private TalbeNex.Localization.Languages? _currentLanguage = null;
 
         private Text _text;
 
@@ -22,7 +22,7 @@ namespace ThePrincess.UI
             Translate(ApplicationSettings.Language);
         }
 
-        public void Translate(Localization.Languages language)
+        public void Translate(TalbeNex.Localization.Languages language)
         {
             // _currentLanguage is set only after a lookup, so a missing pack, key or Text is
             // retried on the next call.

@@ -1,0 +1,8 @@
+namespace TalbeNex.Localization
+{
+    public enum Languages
+    {
+        EN,
+        RU,
+    }
+}

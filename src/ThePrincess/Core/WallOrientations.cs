@@ -1,0 +1,10 @@
+namespace ThePrincess.Core
+{
+    public enum WallOrientations
+    {
+        NotAWall,
+        Horizontal,
+        Vertical,
+        Intersection,
+    }
+}

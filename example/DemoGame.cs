@@ -141,14 +141,14 @@ namespace ThePrincess.Example
 
         /// <summary>
         /// Presses the key and runs frames until the move is over: the princess has walked her
-        /// path, or the level has ended.
+        /// path and the level has ended if it was to.
         /// </summary>
         public static void Move(GameField field, KeyCode key)
         {
             Host.RunFrame(key);
             Host.RunFrames(2);
             Host.RunUntil(() => field.Princess.IsReady);
-            Host.RunFrame();
+            Host.RunFrames(2);
         }
 
         /// <summary>

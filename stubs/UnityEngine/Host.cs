@@ -53,6 +53,8 @@ namespace UnityEngine
             Engine.Destroys.Clear();
             _scenes.Clear();
             SceneManager.Reset();
+            // The new start never shares a frame number with what ran before.
+            Time.frameCount++;
             Time.time = 0f;
             FrameTime = 1f / 30f;
             IsPlaying = true;

@@ -41,13 +41,12 @@ namespace ThePrincess.Example
                     Console.WriteLine("Undo");
                     field.DefeatMenu.Hide();
                     field.UndoLastMove(true);
-                    Host.RunFrames(60);
+                    Host.RunUntil(() => field.IsReady);
                 }
                 else
                 {
                     Console.WriteLine(key);
                     DemoGame.Move(field, key);
-                    Host.RunFrames(40);
                 }
 
                 Console.Write(DemoGame.DrawBoard(field));

@@ -282,6 +282,7 @@ namespace ThePrincess.Tests
             }
 
             Assert.Equal(GameField.MaxUndoCount, field.UndoCounter);
+            Assert.Equal(1 + GameField.MaxUndoCount, TalbeNex.ExtensionMethods.FindObjectsOfTypeAtSceneAll<Hero>().Count());
             for (int i = 0; i < 9; i++)
             {
                 field.UndoLastMove(true);

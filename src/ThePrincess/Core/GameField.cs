@@ -540,8 +540,6 @@ namespace ThePrincess.Core
         /// </summary>
         public virtual IEnumerator CalculatePath(Hero hero, Hero.ActionType actionType, bool isEnemy = false)
         {
-            // The copy takes the interactions and position changes, so the real hero keeps its
-            // state until it follows the recorded path.
             // A player path starts on the next frame, so StartCoroutine has handed back
             // PathCalculationRoutine before the routine clears it at its end.
             if (!isEnemy)
@@ -549,6 +547,8 @@ namespace ThePrincess.Core
                 yield return null;
             }
 
+            // The copy takes the interactions and position changes, so the real hero keeps its
+            // state until it follows the recorded path.
             GameObject copyGO = Instantiate(hero.gameObject, null, true);
             copyGO.SetActive(false);
 

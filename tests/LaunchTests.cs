@@ -45,7 +45,10 @@ namespace ThePrincess.Tests
         public void ReturningLaunchAppliesSettingsAndStartsOneSession()
         {
             ApplicationSettings.MusicVolume = .25f;
-            OpenMainMenu();
+            ApplicationSettings.Save();
+            ApplicationSettings.MusicVolume = 1f;
+            SceneManager.LoadScene(DemoGame.MainMenuScene);
+            Host.RunFrame();
 
             var music = Find<AudioSource>("Music");
             Assert.Equal(DemoGame.MainMenuScene, SceneManager.GetActiveScene().name);

@@ -175,6 +175,8 @@ namespace ThePrincess.Tests
             Assert.Equal(1, field.Princess.PositionX);
             Assert.NotNull(Find<Transform>("FireEffect(Clone)"));
             Assert.True(Find<AudioSource>("FireSfx(Clone)").isPlaying);
+            Assert.True(field.DefeatMenu.IsOpened);
+            Assert.Contains("Event Workflow/Defeat:test/IsDied/1", GoogleAnalyticsV3.instance.Hits);
         }
 
         [Fact]

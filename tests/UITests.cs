@@ -211,8 +211,6 @@ namespace ThePrincess.Tests
         [Fact]
         public void DuplicateUniqueComponentsAreRemoved()
         {
-            var floor = new GameObject("Floor").AddComponent<SimpleFloor>();
-            var duplicate = floor.gameObject.AddComponent<SimpleFloor>();
             SceneManager.LoadScene(ThePrincess.Example.DemoGame.LevelScene);
             var field = GameField.Instance;
             var second = new GameObject("Second").AddComponent<GameField>();
@@ -221,8 +219,8 @@ namespace ThePrincess.Tests
             Assert.True(second == null);
             Assert.Same(field, GameField.Instance);
 
-            floor = new GameObject("Floor").AddComponent<SimpleFloor>();
-            duplicate = floor.gameObject.AddComponent<SimpleFloor>();
+            var floor = new GameObject("Floor").AddComponent<SimpleFloor>();
+            var duplicate = floor.gameObject.AddComponent<SimpleFloor>();
             Host.RunFrame();
             Assert.True(duplicate == null);
             Assert.Single(floor.gameObject.GetComponents(typeof(SimpleFloor)));

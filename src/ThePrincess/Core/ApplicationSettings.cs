@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using TalbeNex;
 using TalbeNex.Localization;
 using ThePrincess.UI;
@@ -89,11 +87,7 @@ namespace ThePrincess.Core
                 return;
             }
 
-            var values = new Dictionary<string, string>();
-            foreach (var pair in File.ReadAllLines(FilePath).Select(line => line.Split(new[] { '=' }, 2)).Where(pair => pair.Length == 2))
-            {
-                values[pair[0]] = pair[1];
-            }
+            var values = ValuesFile.Read(FilePath);
 
             string value;
             Languages language;

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 
 namespace ThePrincess.Core
 {
@@ -37,11 +35,7 @@ namespace ThePrincess.Core
                 return statistics;
             }
 
-            var values = new Dictionary<string, string>();
-            foreach (var pair in File.ReadAllLines(path).Select(line => line.Split(new[] { '=' }, 2)).Where(pair => pair.Length == 2))
-            {
-                values[pair[0]] = pair[1];
-            }
+            var values = ValuesFile.Read(path);
 
             string value;
             int number;

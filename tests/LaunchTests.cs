@@ -28,6 +28,15 @@ namespace ThePrincess.Tests
             Assert.Equal("level-1", ApplicationSettings.LastLevelID);
             Assert.True(DemoGame.MakeLevel("level-1", 0).Statistics.IsAvailable);
             Assert.True(DemoGame.MakeLevel("chapter-2", 0).Statistics.IsAvailable);
+
+            SceneManager.LoadScene(DemoGame.MainMenuScene);
+            Host.RunFrame();
+            var button = Find<ContinueButton>();
+            Assert.Equal(DemoGame.FirstLevel, button.LevelToLoad);
+            button.Load();
+            Host.RunFrame();
+            Assert.True(Host.RunUntil(() => GameField.Instance.IsBuilt));
+            Assert.Equal(DemoGame.FirstLevel, Level.CurrentLevel);
         }
 
         [Fact]

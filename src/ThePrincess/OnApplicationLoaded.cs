@@ -77,7 +77,6 @@ namespace ThePrincess
                     ApplicationSettings.Language = TalbeNex.Localization.Languages.EN;
                     break;
             }
-            ApplicationSettings.Save();
             GoogleAnalyticsV3.instance.LogEvent("Workflow", "FirstLoad", ApplicationSettings.AppID, 1);
             if (FirstLevel != null)
             {
@@ -91,6 +90,7 @@ namespace ThePrincess
                 FirstLevelCh2.Statistics.IsAvailable = true;
                 FirstLevelCh2.SaveStatistics();
             }
+            ApplicationSettings.Save();
             // First launch always ends in the comics scene instead of staying in this scene.
             SceneManager.LoadScene(PreviewComicsSceneNameOrPath);
         }

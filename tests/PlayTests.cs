@@ -51,6 +51,11 @@ namespace ThePrincess.Tests
             Assert.Equal(new Vector3(2.5f, 1.8f, -10f), Camera.main.transform.position);
             Assert.Equal(0f, levelName.anchoredPosition.x);
             Assert.Equal("Level level-1", field.LevelVisibleNameInfo.GetComponentInChildren<Text>().text);
+
+            field.Build(DemoGame.FirstLevel);
+            Assert.True(Host.RunUntil(() => field.IsReady));
+            DemoGame.Move(field, KeyCode.RightArrow);
+            Assert.Equal(4, field.Princess.PositionX);
         }
 
         [Fact]

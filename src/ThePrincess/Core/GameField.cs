@@ -1466,6 +1466,10 @@ namespace ThePrincess.Core
         /// </summary>
         private IEnumerator MoveCameraTo(Camera cam, float x, float y)
         {
+            // The pan starts on the next frame, so StartCoroutine has handed back
+            // MoveCameraRoutine before the routine clears it at its end.
+            yield return null;
+
             // This fallback is only used when the name panel has no RectTransform.
             float startX = 5f;
             if (LevelVisibleNameInfo != null)

@@ -310,27 +310,36 @@ namespace ThePrincess.Tests
             Assert.Equal(2, DemoGame.MakeLevel("test", 0).Statistics.ChestCollected);
         }
 
-        [Fact]
-        public void IntroEnemyWaitsForTheCameraThenFollowsItsActionsWithoutTakingChests()
+        /// <summary>
+        /// A level intro holding a frozen enemy at (0,0) that walks right and left for good.
+        /// </summary>
+        private static GameObject MakeWalkingEnemyIntro()
         {
             var intro = new GameObject("Intro");
-            var menu = new GameObject("IntroMenu").AddComponent<SlideInOutMenu>();
-            menu.transform.SetParent(intro.transform);
-            menu.gameObject.SetActive(false);
             var enemy = new GameObject("Enemy").AddComponent<Enemy>();
             enemy.transform.SetParent(intro.transform);
             enemy.WarpTo(0, 0, false);
             enemy.IsFrozen = true;
             enemy.Repeatedly = true;
             enemy.InitialActions = new List<Hero.ActionType> { Hero.ActionType.MoveRight, Hero.ActionType.MoveLeft };
+            return intro;
+        }
+
+        [Fact]
+        public void IntroEnemyWaitsForTheCameraThenFollowsItsActionsWithoutTakingChests()
+        {
             var level = DemoGame.MakeLevel("test", 0, "+-+-+-+", "|S . .|", "+-+-+-+", "|. C .|", "+-+-+-+");
+            var intro = MakeWalkingEnemyIntro();
+            var menu = new GameObject("IntroMenu").AddComponent<SlideInOutMenu>();
+            menu.transform.SetParent(intro.transform);
+            menu.gameObject.SetActive(false);
             level.LevelIntro = Host.MakePrefab(intro);
 
             SceneManager.LoadScene(DemoGame.LevelScene);
             var field = GameField.Instance;
             field.BuildAsync(level);
             Assert.True(Host.RunUntil(() => field.IsBuilt));
-            enemy = field.LevelIntro.GetComponentInChildren<Enemy>(true);
+            var enemy = field.LevelIntro.GetComponentInChildren<Enemy>(true);
             Host.RunFrames(20);
             Assert.True(enemy.IsFrozen);
             Assert.Equal(0, enemy.PositionX);
@@ -341,6 +350,23 @@ namespace ThePrincess.Tests
             Assert.True(Host.RunUntil(() => enemy.PositionX == 0));
             Assert.True(Host.RunUntil(() => enemy.PositionX == 2));
             Assert.True(Find<Chest>().gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AWalkingEnemyLeavesThePrincessLastMoveToTheExitAWin()
+        {
+            var level = DemoGame.MakeLevel("test", 1, "+-+-+-+", "|S . E|", "+-+-+-+", "|. . .|", "+-+-+-+");
+            level.LevelIntro = Host.MakePrefab(MakeWalkingEnemyIntro());
+
+            for (int offset = 0; offset < 4; offset++)
+            {
+                var field = Play(level);
+                Host.RunFrames(offset);
+                DemoGame.Move(field, KeyCode.RightArrow);
+
+                Assert.True(field.WinMenu.IsOpened);
+                Assert.False(field.DefeatMenu.IsOpened);
+            }
         }
     }
 }

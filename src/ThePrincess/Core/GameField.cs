@@ -882,8 +882,12 @@ namespace ThePrincess.Core
                     yield break;
             }
 
-            // Clearing the handle before the copy is destroyed lets Update check for defeat again.
-            PathCalculationRoutine = null;
+            // Only the princess's path runs as PathCalculationRoutine. Clearing it before the copy
+            // is destroyed lets Update check for defeat again.
+            if (!isEnemy)
+            {
+                PathCalculationRoutine = null;
+            }
 
             copyGO.DestroyGameObject();
         }

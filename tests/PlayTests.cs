@@ -96,7 +96,14 @@ namespace ThePrincess.Tests
         [Fact]
         public void RandomBoardsKeepTheirBorder()
         {
-            var field = Play(DemoGame.FirstLevel);
+            // A default or random board can be built before any level is played.
+            SceneManager.LoadScene(DemoGame.LevelScene);
+            Level.CurrentLevel = null;
+            var field = GameField.Instance;
+            field.BuildDefault(DemoGame.Content, 6, 5);
+            Assert.True(Host.RunUntil(() => field.IsReady));
+
+            field = Play(DemoGame.FirstLevel);
             field.BuildRandom(DemoGame.Content, 6, 5);
             Assert.Equal(13 * 11, field.Cells.Length);
             AssertBorderOn(field);

@@ -214,9 +214,11 @@ namespace ThePrincess.Tests
             SceneManager.LoadScene(ThePrincess.Example.DemoGame.LevelScene);
             var field = GameField.Instance;
             var second = new GameObject("Second").AddComponent<GameField>();
+            var copy = Object.Instantiate(field);
             Host.RunFrame();
 
             Assert.True(second == null);
+            Assert.True(copy == null);
             Assert.Same(field, GameField.Instance);
 
             var floor = new GameObject("Floor").AddComponent<SimpleFloor>();

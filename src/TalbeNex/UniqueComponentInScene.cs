@@ -72,7 +72,13 @@ namespace TalbeNex
                     return;
                 }
             }
-            // Any instance never marked first is deleted, including one that found a matching
+            else
+            {
+                // A copy of the registered instance brings its serialized flag along; it is not
+                // the first.
+                m_isFirstInstance = false;
+            }
+            // Any instance not marked first is deleted, including one that found a matching
             // registered instance.
             if (!m_isFirstInstance)
                 Invoke("Delete", 0);

@@ -15,8 +15,8 @@ namespace ThePrincess
             if (isActiveAndEnabled && _linkTo != null)
             {
                 var pos = _linkTo.position;
-                // The cast truncates toward zero, for example 3.9 becomes 3 and -0.5 becomes 0.
-                // The linked portal should sit on whole-number coordinates.
+                // The cast truncates toward zero. The linked portal sits at its cell's centre
+                // (n + .5), so 2.5 gives cell 2.
                 int X = (int)pos.x, Y = (int)pos.y;
                 if (animate)
                 {

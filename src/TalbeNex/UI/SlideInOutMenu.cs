@@ -43,8 +43,10 @@ namespace TalbeNex.UI
                 yield return new WaitForSeconds(delay);
             }
 
-            // Added only after the delay, so a delayed menu is not counted as open while it waits.
-            OpenedMenus.Add(this);
+            // Added only after the delay, so a delayed menu is not counted as open while it waits,
+            // and only once when a shown menu is shown again.
+            if (!OpenedMenus.Contains(this))
+                OpenedMenus.Add(this);
 
             if (!animate || !NeedOpenAnimation)
             {

@@ -513,12 +513,12 @@ namespace ThePrincess.Core
         {
             if (MovesLeftInfo != null)
             {
-                MovesLeftInfo.SetActive(Level.CurrentLevel.MaxMove > 0);                
+                MovesLeftInfo.SetActive(Level.CurrentLevel != null && Level.CurrentLevel.MaxMove > 0);                
             }
 
             if (TimeLeftInfo != null)
             {
-                TimeLeftInfo.SetActive(Level.CurrentLevel.MaxTime > 0);
+                TimeLeftInfo.SetActive(Level.CurrentLevel != null && Level.CurrentLevel.MaxTime > 0);
             }
 
             if (WinCaption != null && !Princess.IsWin)
@@ -1485,7 +1485,7 @@ namespace ThePrincess.Core
                     t.anchoredPosition = new Vector2(Screen.width, t.anchoredPosition.y);
                 }
 
-                if (_levelVisibleNameText != null)
+                if (_levelVisibleNameText != null && Level.CurrentLevel != null)
                 {
                     _levelVisibleNameText.text = Level.CurrentLevel.LevelVisibleName;
                 }

@@ -31,12 +31,7 @@ namespace ThePrincess.Tests
 
             SceneManager.LoadScene(DemoGame.MainMenuScene);
             Host.RunFrame();
-            var button = Find<ContinueButton>();
-            Assert.Equal(DemoGame.FirstLevel, button.LevelToLoad);
-            button.Load();
-            Host.RunFrame();
-            Assert.True(Host.RunUntil(() => GameField.Instance.IsBuilt));
-            Assert.Equal(DemoGame.FirstLevel, Level.CurrentLevel);
+            AssertContinueLoads(DemoGame.FirstLevel);
         }
 
         [Fact]
@@ -114,14 +109,20 @@ namespace ThePrincess.Tests
             ApplicationSettings.LastLevelID = "level-2";
             DemoGame.SecondLevel.Statistics.IsAvailable = true;
             OpenMainMenu();
+            AssertContinueLoads(DemoGame.SecondLevel);
+        }
 
+        /// <summary>
+        /// Presses Continue on the open main menu and checks that it picks and builds the level.
+        /// </summary>
+        private static void AssertContinueLoads(Level level)
+        {
             var button = Find<ContinueButton>();
-            Assert.Equal(DemoGame.SecondLevel, button.LevelToLoad);
-
+            Assert.Equal(level, button.LevelToLoad);
             button.Load();
             Host.RunFrame();
             Assert.True(Host.RunUntil(() => GameField.Instance.IsReady));
-            Assert.Equal(DemoGame.SecondLevel, Level.CurrentLevel);
+            Assert.Equal(level, Level.CurrentLevel);
         }
 
         [Fact]

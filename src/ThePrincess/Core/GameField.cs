@@ -1329,22 +1329,22 @@ namespace ThePrincess.Core
 
             // These flags are true for even indices, which hold walls. Floor cells have odd x and
             // odd y.
-            bool oddX = (x + 2) % 2 == 0, oddY = (y + 2) % 2 == 0;
+            bool evenX = x % 2 == 0, evenY = y % 2 == 0;
 
-            if (oddX && oddY)
+            if (evenX && evenY)
             {
                 cell = Instantiate(
                     Content.WallsIntersections.First(wallCell => wallCell.Identifier == cellIdentifier),
                     transform);
                 cell.WallOrientation = WallOrientations.Intersection;
             }
-            else if (oddX)
+            else if (evenX)
             {
                 cell = Instantiate(Content.VerticalWalls.First(wallCell => wallCell.Identifier == cellIdentifier),
                     transform);
                 cell.WallOrientation = WallOrientations.Vertical;
             }
-            else if (oddY)
+            else if (evenY)
             {
                 cell = Instantiate(Content.HorizontalWalls.First(wallCell => wallCell.Identifier == cellIdentifier),
                     transform);
@@ -1377,21 +1377,21 @@ namespace ThePrincess.Core
         private CellBase BuildCellRandom(int x, int y)
         {
             CellBase cell;
-            bool oddX = (x + 2) % 2 == 0, oddY = (y + 2) % 2 == 0;
-            bool wall = oddX || oddY;
+            bool evenX = x % 2 == 0, evenY = y % 2 == 0;
+            bool wall = evenX || evenY;
 
-            if (oddX && oddY)
+            if (evenX && evenY)
             {
                 int rnd = Random.Range(0, Content.WallsIntersections.Length);
                 cell = Instantiate(Content.WallsIntersections[rnd], transform);
                 cell.WallOrientation = WallOrientations.Intersection;
             }
-            else if (oddX)
+            else if (evenX)
             {
                 cell = Instantiate(Content.VerticalWalls[0], transform);
                 cell.WallOrientation = WallOrientations.Vertical;
             }
-            else if (oddY)
+            else if (evenY)
             {
                 cell = Instantiate(Content.HorizontalWalls[0], transform);
                 cell.WallOrientation = WallOrientations.Horizontal;
@@ -1415,20 +1415,20 @@ namespace ThePrincess.Core
         private CellBase BuildCellDefault(int x, int y)
         {
             CellBase cell;
-            bool oddX = (x + 2) % 2 == 0, oddY = (y + 2) % 2 == 0;
-            bool wall = oddX || oddY;
+            bool evenX = x % 2 == 0, evenY = y % 2 == 0;
+            bool wall = evenX || evenY;
 
-            if (oddX && oddY)
+            if (evenX && evenY)
             {
                 cell = Instantiate(Content.WallsIntersections[0], transform);
                 cell.WallOrientation = WallOrientations.Intersection;
             }
-            else if (oddX)
+            else if (evenX)
             {
                 cell = Instantiate(Content.VerticalWalls[0], transform);
                 cell.WallOrientation = WallOrientations.Vertical;
             }
-            else if (oddY)
+            else if (evenY)
             {
                 cell = Instantiate(Content.HorizontalWalls[0], transform);
                 cell.WallOrientation = WallOrientations.Horizontal;

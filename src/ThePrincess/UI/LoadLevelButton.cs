@@ -84,9 +84,9 @@ namespace ThePrincess.UI
                 // The default board has no level data of its own, so the level is made current here.
                 Level.CurrentLevel = LevelToLoad;
                 if (async)
-                    gameField.BuildDefaultAsync(LevelToLoad.Content, 9, 8);
+                    gameField.BuildDefaultAsync(LevelToLoad.Content, Core.GameField.DefaultSizeX, Core.GameField.DefaultSizeY);
                 else
-                    gameField.BuildDefault(LevelToLoad.Content, 9, 8);
+                    gameField.BuildDefault(LevelToLoad.Content, Core.GameField.DefaultSizeX, Core.GameField.DefaultSizeY);
             }
         }
     }

@@ -58,12 +58,12 @@ namespace ThePrincess.Core
                     // Each row steps the order by -40, so higher rows draw behind lower ones.
                     // Within a row an intersection (-10) sits above other walls (-30); row 2 gives
                     // -90 versus -110.
-                    _mainRenderer.sortingOrder = -10 + Mathf.RoundToInt(rowIndex * -40);
+                    _mainRenderer.sortingOrder = -10 + rowIndex * -40;
                     break;
 
                 default:
                     _mainRenderer.sortingLayerName = "GameField";
-                    _mainRenderer.sortingOrder = -30 + Mathf.RoundToInt(rowIndex * -40);
+                    _mainRenderer.sortingOrder = -30 + rowIndex * -40;
                     break;
             }
         }

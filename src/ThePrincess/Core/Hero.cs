@@ -104,7 +104,7 @@ namespace ThePrincess.Core
         public void SetupRendererSorting(int rowIndex)
         {
             _mainRenderer.sortingLayerName = "GameField";
-            _mainRenderer.sortingOrder = -40 + Mathf.RoundToInt(rowIndex * -40);
+            _mainRenderer.sortingOrder = -40 + rowIndex * -40;
         }
 
         protected virtual void Awake()

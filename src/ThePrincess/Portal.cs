@@ -17,7 +17,7 @@ namespace ThePrincess
                 var pos = _linkTo.position;
                 // The cast truncates toward zero. The linked portal sits at its cell's centre
                 // (n + .5), so 2.5 gives cell 2.
-                int X = (int)pos.x, Y = (int)pos.y;
+                int x = (int)pos.x, y = (int)pos.y;
                 if (animate)
                 {
                     if (WarpSfx != null)
@@ -29,11 +29,11 @@ namespace ThePrincess
                         Destroy(source.gameObject, WarpSfx.clip.length);
                     }
                     // first particles appear near entering
-                    InstantiateEffect1();
+                    InstantiateEnterEffect();
                     // second particles will be appear near leaving
-                    Invoke("InstantiateEffect2", hero.WarpAnimationTime / 2);
+                    Invoke("InstantiateExitEffect", hero.WarpAnimationTime / 2);
                 }
-                hero.WarpTo(X, Y, animate);
+                hero.WarpTo(x, y, animate);
             }
             // Returns true even when inactive or unlinked.
             return true;
@@ -59,7 +59,7 @@ namespace ThePrincess
                 }
             }
         }
-        private void InstantiateEffect1()
+        private void InstantiateEnterEffect()
         {
             if (WarpEffect != null)
             {
@@ -68,7 +68,7 @@ namespace ThePrincess
                 Destroy(effect.gameObject, effect.main.duration);
             }
         }
-        private void InstantiateEffect2()
+        private void InstantiateExitEffect()
         {
             if (WarpEffect != null && _linkTo != null)
             {

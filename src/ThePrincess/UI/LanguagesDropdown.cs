@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Sprite = UnityEngine.Sprite;
-using RequireComponent = UnityEngine.RequireComponent;
-using GameObject = UnityEngine.GameObject;
 
 using TalbeNex.Localization;
 using TalbeNex.UI;
 using ThePrincess.Core;
 using UnityEngine.UI;
-using Dropdown = UnityEngine.UI.Dropdown;
 
 namespace ThePrincess.UI
 {

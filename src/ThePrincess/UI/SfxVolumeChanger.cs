@@ -5,8 +5,6 @@ using Image = UnityEngine.UI.Image;
  
 
 using ThePrincess.Core;
-using RequireComponent = UnityEngine.RequireComponent;
-using GameObject = UnityEngine.GameObject;
 
 namespace ThePrincess.UI
 {

@@ -42,7 +42,7 @@ namespace ThePrincess
                 SceneFader.SetActive(true);
             if (MainMusic != null)
                 MainMusic.Stop();
-            var pref = Path.Combine(Application.persistentDataPath, "pref.txt");
+            var pref = ApplicationSettings.FilePath;
             // The presence of pref.txt in persistentDataPath decides whether saved settings are
             // loaded at all.
             if (File.Exists(pref))

@@ -75,7 +75,10 @@ namespace ThePrincess.Core
             }
         }
 
-        private static string FilePath
+        /// <summary>
+        /// The settings file; OnApplicationLoaded takes its presence as a returning player.
+        /// </summary>
+        public static string FilePath
         {
             get { return Path.Combine(Application.persistentDataPath, "pref.txt"); }
         }
